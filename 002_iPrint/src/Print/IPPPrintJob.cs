@@ -1,0 +1,16 @@
+using iPrint.Common;
+using iPrint.Net.Ipp;
+using iPrint.Utilities;
+
+namespace iPrint.Print
+{
+  public class IPPPrintJob
+  {
+    public iPrintFile printDoc;
+    public IPPPrintOption printOption;
+    public string JobUri;
+    public int JobId;
+    public int JobState;
+    public string JobStateReason;
+  }
+}

@@ -1,0 +1,17 @@
+using System.Web;
+using iPrint.Net;
+
+namespace iPrint.Print
+{
+    internal interface IPrinter
+    {
+        bool Install();
+
+        bool UnInstall();
+
+        bool RefreshStatus();
+
+        bool PrintJob();
+
+    }
+}
