@@ -26,7 +26,7 @@ namespace iPrint
         {
             get
             {
-                var rootDrive = Path.GetPathRoot(Environment.SystemDirectory);
+                var rootDrive = Path.GetPathRoot(Environment.SystemDirectory + Path.DirectorySeparatorChar);
                 // For a system directory of C:\Windows\system32 the root is C:\, giving C:\NDPS\.
                 return rootDrive + "NDPS\\";
             }

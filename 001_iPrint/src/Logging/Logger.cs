@@ -45,7 +45,7 @@ namespace iPrint.Logging
 
             // Set before the configuration is read, so properties it refers to already have these
             // values.
-            GlobalContext.Properties["systemdrive"] = Path.GetPathRoot(System.Environment.SystemDirectory);
+            GlobalContext.Properties["systemdrive"] = Path.GetPathRoot(System.Environment.SystemDirectory + Path.DirectorySeparatorChar);
             GlobalContext.Properties["username"] = config.LoggedInUserName;
 
             String Applog4netDir = AppDomain.CurrentDomain.BaseDirectory + "\\" + LoggerName + ".log4net";

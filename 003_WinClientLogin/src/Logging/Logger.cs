@@ -88,7 +88,7 @@ namespace WinClientLogin.Logging
 
             LogManager.ResetConfiguration();
             // Set context properties 
-            GlobalContext.Properties["systemdrive"] = Path.GetPathRoot(Environment.SystemDirectory);
+            GlobalContext.Properties["systemdrive"] = Path.GetPathRoot(Environment.SystemDirectory + Path.DirectorySeparatorChar);
             // Both properties are set before the config file is loaded, so its patterns and paths
             // can refer to them.
             GlobalContext.Properties["username"] = config.LoggedInUserName;
