@@ -7,8 +7,6 @@
  * fixed when the object is constructed.
  */
 using iPrint;
-using iPrint.Exceptions;
-using iPrint.WS.GetAttributes;
 using System.ComponentModel;
 using System.Security.Principal;
 

@@ -1,6 +1,4 @@
-using iPrint.Common;
 using iPrint.Net.Ipp;
-using iPrint.Utilities;
 
 namespace iPrint.Print
 {

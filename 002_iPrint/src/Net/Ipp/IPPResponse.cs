@@ -1,6 +1,5 @@
 using iPrint.Print;
 using iPrint.Print.Ipp;
-using iPrint.Utilities;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -133,6 +133,19 @@ namespace iPrint.Net.Ipp
         //
         // Summary:
         //     used to indicate the name of a member attribute of a collection
-        CHARACTERSTRING_MEMBER_ATTR_NAME = 74
+        CHARACTERSTRING_MEMBER_ATTR_NAME = 74,
+        //
+        // Summary:
+        //     Short names for the members above
+        INTEGER = INTEGER_INTEGER,
+        BOOLEAN = INTEGER_BOOLEAN,
+        ENUM = INTEGER_ENUM,
+        OCTET_STRING = OCTETSTRING_UNSPECIFIEDFORMAT,
+        NAME = CHARACTERSTRING_NAME_NO_LANG,
+        KEYWORD = CHARACTERSTRING_KEYWORD,
+        URI = CHARACTERSTRING_URI,
+        CHARSET = CHARACTERSTRING_CHARSET,
+        NATURAL_LANGUAGE = CHARACTERSTRING_NATURAL_LANG,
+        MIME_MEDIA_TYPE = CHARACTERSTRING_MIMEMEDIATYPE
     }
 }
