@@ -89,6 +89,11 @@ namespace iPrint.Net.Ipp
                     LastStatus.SetStatus(iStatus.Failure, response.StatusCode);
                 }
             }
+            else
+            {
+                // Nothing reads a failed answer: free its connection.
+                httpWebResponse?.Close();
+            }
 
             return LastStatus;
         }

@@ -29,6 +29,11 @@ namespace iPrint.Net.Rest
             {
                 ParseResponse(responseType);
             }
+            else if (responseType == null || LastStatus.Status != iStatus.AuthenticationFailed)
+            {
+                // Nothing reads this answer (the caller may still parse a 401): free its connection.
+                httpWebResponse?.Close();
+            }
 
             return LastStatus;
         }
