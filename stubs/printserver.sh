@@ -24,6 +24,8 @@ start)
         openssl req -x509 -newkey rsa:2048 -nodes -days 365 -subj "/CN=localhost" \
             -addext "subjectAltName=DNS:localhost" -keyout "$certdir/key.pem" -out "$certdir/cert.pem" 2>/dev/null
     fi
+    # Mono's TLS store keeps one certificate per subject hash: drop an older one for localhost first.
+    rm -f "$HOME/.config/.mono/new-certs/Trust/$(openssl x509 -noout -subject_hash -in "$certdir/cert.pem").0"
     cert-sync --user "$certdir/cert.pem" >/dev/null
     dotnet build "$dir/PrintServer.csproj" -c Release -o "$dir/bin/out" -v q -nologo >/dev/null
     nohup dotnet "$dir/bin/out/PrintServer.dll" "$data" >"$dir/server.log" 2>&1 &
