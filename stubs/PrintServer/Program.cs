@@ -87,8 +87,7 @@ app.MapPost("/ipp/{name}", async (string name, HttpContext c) =>
     string basicUser = BasicUser(c.Request);
     if (printer != null && printer.Secure && string.IsNullOrEmpty(basicUser))
     {
-        Challenge(c);
-        c.Response.StatusCode = 401;
+        await Challenge(c).ExecuteAsync(c);
         return;
     }
     string user = string.IsNullOrEmpty(basicUser) ? Text("requesting-user-name") : basicUser;
