@@ -70,6 +70,7 @@ namespace iPrint
                 }
 
             }
+            wi?.Dispose();
             return userName;
         }
 

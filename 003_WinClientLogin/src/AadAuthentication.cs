@@ -36,9 +36,7 @@ namespace WinClientLogin
         /// <returns>Azure token and other details as response</returns>
         public async Task<AadAuthenticationResult> AadAcquireAccessToken(string serverAddressOrName)
         {
-            // The controller returns its stored result, which only a successful login replaces, so
-            // a failed call can still hand back an earlier token; LastStatus is what tells the
-            // outcome.
+            // The controller returns null when this call's login fails; LastStatus tells why.
             AadAuthenticationResult aadToken = await _authController.AcquireAccessToken(serverAddressOrName);
 
             /* Copy the status to the LastStatus */

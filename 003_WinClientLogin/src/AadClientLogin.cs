@@ -37,6 +37,7 @@ namespace WinClientLogin
         public async Task<ResultStatus> AcquireToken()
         {
             ResultStatus resultStatus = ResultStatus.ErrorStatus();
+            authResult = null;
             // Only the single scope from the server configuration is requested.
             string[] scopes = new string[] { _aadConfig.ApiScope };
 
@@ -77,9 +78,7 @@ namespace WinClientLogin
                 catch (MsalException msalex)
                 {
                     Logger.Error(msalex, "Error acquiring token interactively. Exception:");
-                    // authResult stays null on this path, so the else branch below overwrites
-                    // AuthenticationFailed with Failure; exceptions other than MsalException are
-                    // not caught here and leave the method.
+                    // Exceptions other than MsalException are not caught here and leave the method.
                     resultStatus.SetStatus(eStatus.AuthenticationFailed);
                 }                
             }
@@ -104,9 +103,10 @@ namespace WinClientLogin
 
                 resultStatus.SetStatus(eStatus.Success);
             }
-            else
+            else if (resultStatus.GetStatus() != eStatus.AuthenticationFailed)
             {
-                // Reached when neither the silent nor the interactive call produced a result.
+                // Reached when neither the silent nor the interactive call produced a result,
+                // unless the interactive sign-in already recorded AuthenticationFailed.
                 resultStatus.SetStatus(eStatus.Failure);
             }
 

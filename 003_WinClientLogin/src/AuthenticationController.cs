@@ -1,8 +1,8 @@
 /*
  * Runs the sign-in sequence. Given a server name, it fetches the configuration through
  * AadConfigurationHelper, builds an AadClientLogin from it, keeps the resulting token in a field
- * and records the outcome in LastStatus. One process-wide instance holds this state, so the last
- * successful token and the last status are shared by every caller. GetAadConfiguration runs only
+ * and records the outcome in LastStatus. One process-wide instance holds this state, so the
+ * token and the status of the last call are shared by every caller. GetAadConfiguration runs only
  * the fetch step and passes the helper's status through.
  */
 using System;
@@ -31,8 +31,8 @@ namespace WinClientLogin
         public ResultStatus LastStatus = ResultStatus.ErrorStatus();
 
         /// <summary>
-        /// Set only when a login succeeds and never cleared, so later failed calls still return
-        /// this earlier result.
+        /// Cleared at the start of each call and set only when its login succeeds, so a failed
+        /// call returns null.
         /// </summary>
         private AadAuthenticationResult authResult;
 
@@ -59,8 +59,8 @@ namespace WinClientLogin
         /// <returns>Azure Token and other details object</returns>
         public async Task<AadAuthenticationResult> AcquireAccessToken(AadConfigs aadConfig)
         {
-            // A null config leaves both LastStatus and authResult unchanged and returns whatever
-            // result is already stored.
+            // A null config leaves LastStatus unchanged and returns null.
+            authResult = null;
             if (aadConfig != null)
             {
                 // A new login object is made for each call; cached sign-ins survive anyway because
@@ -87,6 +87,7 @@ namespace WinClientLogin
         /// <returns>AadAuthenticationResult object on sucessful login, else null</returns>
         public async Task<AadAuthenticationResult> AcquireAccessToken(string serverAddressOrName)
         {
+            authResult = null;
             // Only null is rejected here; an empty string goes on to build the URL and make the
             // request.
             if (serverAddressOrName != null)

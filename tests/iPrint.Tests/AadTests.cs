@@ -64,14 +64,10 @@ namespace iPrint.Tests
             Assert.Equal("cached-access-token", result.accessToken);
             Assert.Equal("alice@example.com", result.userName);
             Assert.True(result.tokenExpiryTime > DateTimeOffset.UtcNow.ToUnixTimeSeconds());
-        }
 
-        [Fact]
-        public async Task J15_ServerWithoutAzureAdSettingsIsNotConfigured()
-        {
-            // The HTTP port answers no HTTPS, so this server gives no Azure AD settings.
-            var aad = new AadAuthentication();
-            await aad.AadAcquireAccessToken("localhost:80");
+            // A later call that fails hands back no token, not the earlier one. The HTTP port
+            // answers no HTTPS, so this server gives no Azure AD settings.
+            Assert.Null(await aad.AadAcquireAccessToken("localhost:80"));
             Assert.Equal(eStatus.ServerNotConfigured, aad.LastStatus.Status);
         }
     }

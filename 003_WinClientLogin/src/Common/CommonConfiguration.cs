@@ -44,6 +44,7 @@ namespace WinClientLogin.Common
                     windowsUser = windowsUser.Split('\\')[1];
                 }
             }
+            userIdentity?.Dispose();
             return windowsUser;
         }
     }
