@@ -178,6 +178,10 @@ namespace iPrint.Tests
             Assert.Equal(3, job.JobState);
             Assert.Equal(100, progress.Last());
             Assert.True(progress.Count > 1);
+
+            // A document that another program holds open for reading prints as well.
+            using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+                Assert.True((await communicator.PrintToPrinter(printer, job)).IsSuccess);
         }
 
         [Fact]

@@ -250,39 +250,41 @@ namespace iPrint.Net.Http
                         /* Copy the file (attachment) */
                         if (fileAttachmentPath != null)
                         {
-                            FileStream fileStream = new FileStream(fileAttachmentPath, FileMode.Open);
-                            long fileLength = fileStream.Length;
-
-                            long totalBytesRead = 0;
-                            int lastReadPercentage = 0;
-                            int readPercentage = 0;
-
-                            while (true)
+                            using (FileStream fileStream = new FileStream(fileAttachmentPath, FileMode.Open, FileAccess.Read))
                             {
-                                /* Read 4K chunks from the file and write them to request stream */
-                                byte[] attachmentBuffer = new byte[4096];
-                                int bytesRead = await fileStream.ReadAsync(attachmentBuffer, 0, attachmentBuffer.Length);
+                                long fileLength = fileStream.Length;
 
-                                if (bytesRead > 0)
+                                long totalBytesRead = 0;
+                                int lastReadPercentage = 0;
+                                int readPercentage = 0;
+
+                                while (true)
                                 {
-                                    await reqStream.WriteAsync(attachmentBuffer, 0, bytesRead);
-                                    await reqStream.FlushAsync();
+                                    /* Read 4K chunks from the file and write them to request stream */
+                                    byte[] attachmentBuffer = new byte[4096];
+                                    int bytesRead = await fileStream.ReadAsync(attachmentBuffer, 0, attachmentBuffer.Length);
 
-                                    /* Read the bytes read */
-                                    totalBytesRead = totalBytesRead + bytesRead;
-                                    lastReadPercentage = readPercentage;
-                                    readPercentage = (int)((totalBytesRead / (fileLength * 1.0)) * 100);
-
-                                    /* Give call back only when it is atleast 1 percent more */
-                                    if (readPercentage > lastReadPercentage && ProgressCallBack != null)
+                                    if (bytesRead > 0)
                                     {
-                                        ProgressCallBack(readPercentage);
+                                        await reqStream.WriteAsync(attachmentBuffer, 0, bytesRead);
+                                        await reqStream.FlushAsync();
+
+                                        /* Read the bytes read */
+                                        totalBytesRead = totalBytesRead + bytesRead;
+                                        lastReadPercentage = readPercentage;
+                                        readPercentage = (int)((totalBytesRead / (fileLength * 1.0)) * 100);
+
+                                        /* Give call back only when it is atleast 1 percent more */
+                                        if (readPercentage > lastReadPercentage && ProgressCallBack != null)
+                                        {
+                                            ProgressCallBack(readPercentage);
+                                        }
                                     }
-                                }
-                                else
-                                {
-                                    fileStream.Close();
-                                    break;
+                                    else
+                                    {
+                                        fileStream.Close();
+                                        break;
+                                    }
                                 }
                             }
                         }
