@@ -83,7 +83,8 @@ namespace iPrint.Net.Ipp
             if (await DoHttpPost(GetBytes(), file?.FullPath) == iResult.N_SUCCESS)
             {
                 response = IPPResponse.ParseResponse(httpWebResponse);
-                if ((response.StatusCode & 0xFF00) != (int)IppStatusCode.SUCCESSFUL_OK)
+                // An answer that could not be read has no attribute groups.
+                if (response.AttributeGroup == null || (response.StatusCode & 0xFF00) != (int)IppStatusCode.SUCCESSFUL_OK)
                 {
                     Logger.Error("SendRequest() : IPP status 0x{0:X4}", response.StatusCode);
                     LastStatus.SetStatus(iStatus.Failure, response.StatusCode);

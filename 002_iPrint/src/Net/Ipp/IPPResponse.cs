@@ -33,6 +33,7 @@ namespace iPrint.Net.Ipp
     internal static IPPResponse Desserialize(HttpWebResponse httpWebResponse)
     {
       IPPResponse iPPResponse = new IPPResponse();
+      FileStream fileStream = null;
       try
       {
         Stream responseStream = httpWebResponse.GetResponseStream();
@@ -75,7 +76,6 @@ namespace iPrint.Net.Ipp
               attribute.AddValue(value2);
             }
           }
-          FileStream fileStream = null;
           byte[] buffer = new byte[4096];
           while (true)
           {
@@ -107,6 +107,10 @@ namespace iPrint.Net.Ipp
       }
       catch (Exception)
       {
+        if (fileStream != null)
+        {
+          fileStream.Close();
+        }
         return new IPPResponse
         {
           Version = iPPResponse.Version,
