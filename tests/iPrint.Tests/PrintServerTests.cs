@@ -153,6 +153,7 @@ namespace iPrint.Tests
             Assert.True((await signedIn.IPPGetPrinterStatusAsync(printer)).IsSuccess);
             Assert.True(printer.netInfo._isSecurePrinter);
             Assert.Equal(1, printer.netInfo._userRoleOnServer);
+            Assert.Equal("PrintServer", printer.security.Realm);
 
             iPrintCommunicator anonymous = Communicator();
             printer = await Printer(anonymous, "HRColor");

@@ -345,10 +345,10 @@ namespace iPrint.Net.Http
         {
             if (httpWebResponse.StatusCode == HttpStatusCode.Unauthorized)
             {
-                String tmpStr = httpWebResponse.Headers["WWW-AUTHENTICATE"];
-                if (!String.IsNullOrEmpty(tmpStr))
+                String challenge = httpWebResponse.Headers["WWW-AUTHENTICATE"];
+                if (!String.IsNullOrEmpty(challenge))
                 {
-                    tmpStr = tmpStr.ToUpper();
+                    String tmpStr = challenge.ToUpper();
                     if (tmpStr.Contains("BASIC"))
                     {
                         security.AuthChallengeType = iPrint.Net.Security.HTTPAuthChallengeEnum.AUTH_CHALLENGE_BASIC;
@@ -364,7 +364,7 @@ namespace iPrint.Net.Http
 
                     if (tmpStr.Contains("REALM"))
                     {
-                        String[] t1 = tmpStr.Substring(tmpStr.IndexOf("REALM")).Split('=');
+                        String[] t1 = challenge.Substring(tmpStr.IndexOf("REALM")).Split('=', ',');
                         String realm = t1[1].Trim(new Char[] { '"' });
                         security.Realm = realm;
                     }
