@@ -24,7 +24,7 @@ namespace iPrint.Net.Ipp
       Values = new List<IPPValue>();
       this.valueTag = valueTag;
       this.name = name;
-      nameLength = (short)name.Length;
+      nameLength = (short)Encoding.UTF8.GetBytes(name).Length;
     }
 
     internal Attribute(IPPParameter param)

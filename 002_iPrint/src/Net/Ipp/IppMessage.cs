@@ -72,7 +72,7 @@ namespace iPrint.Net.Ipp
 		{
             byte[] bytes = base.ReadBytes(length);
 
-            return Encoding.UTF8.GetString(bytes, 0, length);
+            return Encoding.UTF8.GetString(bytes, 0, bytes.Length);
 		}
 	}
 
@@ -80,10 +80,9 @@ namespace iPrint.Net.Ipp
 	{
 		public static byte[] GetBytes(string str)
 		{
-			byte[] charBytes = new byte[str.Length * sizeof(char)];
-			Buffer.BlockCopy(str.ToCharArray(), 0, charBytes, 0, charBytes.Length);
+			byte[] charBytes = Encoding.UTF8.GetBytes(str);
 
-			byte[] temp = new byte[str.Length];
+			byte[] temp = new byte[charBytes.Length];
 			int index = 0;
 			try
 			{
