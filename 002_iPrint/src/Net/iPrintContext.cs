@@ -73,12 +73,15 @@ namespace iPrint.Net
             get { return _authenticated; }
             // Setting false also drops the profile, so Server, UserName, Password and
             // UserDisplayName then read as empty; setting true keeps whatever profile is already
-            // stored.
+            // stored. Either raises the same notifications as SaveProfile.
             set {
                 if (value == false)
                     _profile = null;
                 
                 _authenticated = value;
+                OnPropertyChanged("UserName");
+                OnPropertyChanged("UserDisplayName");
+                OnPropertyChanged("Authenticated");
             }
         }
         public string CharSet {

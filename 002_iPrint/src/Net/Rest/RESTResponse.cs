@@ -90,6 +90,7 @@ namespace iPrint.Net.Rest
             catch (Exception x)
             {
                 Logger.Error(x, "RestPopulatePrinterList() : Exception occured");
+                return iResult.N_FAILURE;
             }
 
             return iResult.N_SUCCESS;
@@ -101,14 +102,14 @@ namespace iPrint.Net.Rest
             {
                 RESTPrinterV2Dto RESTPrinterObj = responseObject as RESTPrinterV2Dto;
 
-                RestPopulatePrinter(RESTPrinterObj, printer);
+                return RestPopulatePrinter(RESTPrinterObj, printer);
             }
             catch (Exception x)
             {
                 Logger.Error(x, "RestPopulatePrinter() : Exception occurred.");
             }
 
-            return iResult.N_SUCCESS;
+            return iResult.N_FAILURE;
         }
 
         private iResult RestPopulatePrinter(RESTPrinterV2Dto restPrinterObj, Print.Ipp.IPPPrinter printer)
@@ -126,6 +127,7 @@ namespace iPrint.Net.Rest
             catch (Exception x)
             {
                 Logger.Error(x, "RestPopulatePrinter() : Exception occurred.");
+                return iResult.N_FAILURE;
             }
 
             return iResult.N_SUCCESS;
