@@ -14,7 +14,7 @@ namespace iPrint.Net.Ipp
 
     private short _statusCode;
 
-    private uint RequesID;
+    private uint RequestID;
 
     internal List<AttributeSet> AttributeGroup;
 
@@ -30,70 +30,68 @@ namespace iPrint.Net.Ipp
       }
     }
 
-    internal static IPPResponse Desserialize(HttpWebResponse httpWebResponse)
+    internal static IPPResponse Deserialize(HttpWebResponse httpWebResponse)
     {
-      IPPResponse iPPResponse = new IPPResponse();
+      IPPResponse ippResponse = new IPPResponse();
       FileStream fileStream = null;
       try
       {
         Stream responseStream = httpWebResponse.GetResponseStream();
-        using (iPrintBinaryReader iPrintBinaryReader = new iPrintBinaryReader(responseStream))
+        using (iPrintBinaryReader reader = new iPrintBinaryReader(responseStream))
         {
-          iPPResponse.Version = iPrintBinaryReader.ReadInt16();
-          IPPResponse iPPResponse2 = iPPResponse;
-          iPPResponse2._statusCode = iPrintBinaryReader.ReadInt16();
-          iPPResponse.RequesID = (uint)iPrintBinaryReader.ReadInt32();
-          iPPResponse.AttributeGroup = new List<AttributeSet>();
+          ippResponse.Version = reader.ReadInt16();
+          ippResponse._statusCode = reader.ReadInt16();
+          ippResponse.RequestID = (uint)reader.ReadInt32();
+          ippResponse.AttributeGroup = new List<AttributeSet>();
           AttributeSet attributeSet = null;
           Attribute attribute = null;
           while (true)
           {
-            byte b = iPrintBinaryReader.ReadByte();
-            if (b <= 15)
+            byte tag = reader.ReadByte();
+            if (tag <= 15)
             {
               if (attributeSet != null)
               {
-                iPPResponse.AttributeGroup.Add(attributeSet);
+                ippResponse.AttributeGroup.Add(attributeSet);
               }
-              if (b == 3)
+              if (tag == (byte)DelimiterTag.NO_VALUE_TAG)
               {
                 break;
               }
-              attributeSet = new AttributeSet((DelimiterTag)b);
+              attributeSet = new AttributeSet((DelimiterTag)tag);
             }
             else
             {
-              short num = iPrintBinaryReader.ReadInt16();
-              if (num != 0)
+              short nameLength = reader.ReadInt16();
+              if (nameLength != 0)
               {
-                string name = iPrintBinaryReader.ReadString(num);
-                attribute = new Attribute((ValueTag)b, name);
+                string name = reader.ReadString(nameLength);
+                attribute = new Attribute((ValueTag)tag, name);
                 attributeSet.Add(attribute);
               }
-              short count = iPrintBinaryReader.ReadInt16();
-              byte[] value = iPrintBinaryReader.ReadBytes(count);
-              IPPValue value2 = new IPPValue(value);
-              attribute.AddValue(value2);
+              short valueLength = reader.ReadInt16();
+              byte[] value = reader.ReadBytes(valueLength);
+              attribute.AddValue(new IPPValue(value));
             }
           }
           byte[] buffer = new byte[4096];
           while (true)
           {
-            int num2 = iPrintBinaryReader.Read(buffer, 0, buffer.Length);
-            if (num2 == 0)
+            int bytesRead = reader.Read(buffer, 0, buffer.Length);
+            if (bytesRead == 0)
             {
               break;
             }
             if (fileStream == null)
             {
               DateTime now = DateTime.Now;
-              string str = string.Format("{0:X2}{1:X2}{2:X4}.TMP", now.Minute, now.Second, now.Millisecond);
-              iPPResponse.AttachmentDataDir = Globals.commonConfig.DriverTempDir + str;
-              Directory.CreateDirectory(iPPResponse.AttachmentDataDir);
-              iPPResponse.AttachmentDataFile = iPPResponse.AttachmentDataDir + "\\download.fil";
-              fileStream = new FileStream(iPPResponse.AttachmentDataFile, FileMode.Create);
+              string dirName = string.Format("{0:X2}{1:X2}{2:X4}.TMP", now.Minute, now.Second, now.Millisecond);
+              ippResponse.AttachmentDataDir = Globals.commonConfig.DriverTempDir + dirName;
+              Directory.CreateDirectory(ippResponse.AttachmentDataDir);
+              ippResponse.AttachmentDataFile = ippResponse.AttachmentDataDir + "\\download.fil";
+              fileStream = new FileStream(ippResponse.AttachmentDataFile, FileMode.Create);
             }
-            fileStream.Write(buffer, 0, num2);
+            fileStream.Write(buffer, 0, bytesRead);
             fileStream.Flush();
           }
           if (fileStream != null)
@@ -103,7 +101,7 @@ namespace iPrint.Net.Ipp
           }
         }
         
-        return iPPResponse;
+        return ippResponse;
       }
       catch (Exception)
       {
@@ -113,9 +111,9 @@ namespace iPrint.Net.Ipp
         }
         return new IPPResponse
         {
-          Version = iPPResponse.Version,
-          _statusCode = iPPResponse._statusCode,
-          RequesID = iPPResponse.RequesID,
+          Version = ippResponse.Version,
+          _statusCode = ippResponse._statusCode,
+          RequestID = ippResponse.RequestID,
           AttributeGroup = null
         };
       }
@@ -127,10 +125,9 @@ namespace iPrint.Net.Ipp
       {
         foreach (Attribute attribute in attributeSet.attributes)//each attribute
         {
-          string name;
-          if ((name = attribute.name) != null)
+          if (attribute.name != null)
           {
-            switch (name)
+            switch (attribute.name)
             {
             case "printer-state":
               printer.netInfo._printerState = attribute.First.GetInt16();
@@ -147,8 +144,7 @@ namespace iPrint.Net.Ipp
               continue;
             case "printer-uri":
               printer.netInfo._sPrinterUri = attribute.First.GetString();
-              IppUri ippUri = new IppUri(printer.netInfo._sPrinterUri);
-              printer.netInfo.ippUri = ippUri;
+              printer.netInfo.ippUri = new IppUri(printer.netInfo._sPrinterUri);
               continue;
             case "printer-make-and-model":
               printer.netInfo._printerMakeModel = attribute.First.GetString();
@@ -171,8 +167,7 @@ namespace iPrint.Net.Ipp
             case "sides-supported":
               foreach (IPPValue value in attribute.Values)
               {
-                string @string = value.GetString();
-                if (@string.Contains("two-sided"))
+                if (value.GetString().Contains("two-sided"))
                 {
                   printer.netInfo._duplexSupported = true;
                 }
@@ -183,9 +178,9 @@ namespace iPrint.Net.Ipp
               {
                 using (BinaryWriter binaryWriter = new BinaryWriter(memoryStream))
                 {
-                  foreach (IPPValue value2 in attribute.Values)
+                  foreach (IPPValue value in attribute.Values)
                   {
-                    binaryWriter.Write(value2.GetBytes());
+                    binaryWriter.Write(value.GetBytes());
                   }
                   memoryStream.Position = 0L;
                   using (StreamReader streamReader = new StreamReader(memoryStream))
@@ -223,83 +218,75 @@ namespace iPrint.Net.Ipp
       }
       else
       {
-        string[] array = DriverInfoStr.Split(new string[]{"<"}, StringSplitOptions.RemoveEmptyEntries);
-        foreach (string text in array)
+        string[] entries = DriverInfoStr.Split(new string[]{"<"}, StringSplitOptions.RemoveEmptyEntries);
+        foreach (string entry in entries)
         {
-          string[] array3 = text.Split(new char[]{'='}, 2);
-          if (array3.Length < 2)
+          string[] keyAndValue = entry.Split(new char[]{'='}, 2);
+          if (keyAndValue.Length < 2)
           {
             continue;
           }
-          string text2 = array3[0].Trim();
-          string text3 = array3[1].Trim();
-          switch (text2)
+          string key = keyAndValue[0].Trim();
+          string value = keyAndValue[1].Trim();
+          switch (key)
           {
           case "uri":
-            driverInfo._driverUri = text3;
+            driverInfo._driverUri = value;
             break;
           case "client-file-name":
-            driverInfo._driverName = text3;
+            driverInfo._driverName = value;
             break;
           case "file-date-time":
-            driverInfo._driverTimestamp = text3;
+            driverInfo._driverTimestamp = value;
             break;
           case "file-size":
             int driverSize;
-            if (int.TryParse(text3, out driverSize))
+            if (int.TryParse(value, out driverSize))
             {
               driverInfo._driverSize = driverSize;
             }
             break;
           case "compression":
-            string a;
-            if ((a = text3) != null)
+            if (value == "compress")
             {
-              if (a == "compress")
-              {
-                driverInfo._compression = IPPCompression.COMPRESS_COMPRESS;//compression : "compress"
-                continue;
-              }
-              if (a == "deflate")
-              {
-                driverInfo._compression = IPPCompression.COMPRESS_DEFLATE;//compression : "deflate"
-                continue;
-              }
-              if (a == "gzip")
-              {
-                driverInfo._compression = IPPCompression.COMPRESS_GZIP;//compression : "gzip"
-                continue;
-              }
-              if (a == "none")
-              {
-                driverInfo._compression = IPPCompression.COMPRESS_NONE;//compression : "none"
-                continue;
-              }
+              driverInfo._compression = IPPCompression.COMPRESS_COMPRESS;//compression : "compress"
+              continue;
+            }
+            if (value == "deflate")
+            {
+              driverInfo._compression = IPPCompression.COMPRESS_DEFLATE;//compression : "deflate"
+              continue;
+            }
+            if (value == "gzip")
+            {
+              driverInfo._compression = IPPCompression.COMPRESS_GZIP;//compression : "gzip"
+              continue;
+            }
+            if (value == "none")
+            {
+              driverInfo._compression = IPPCompression.COMPRESS_NONE;//compression : "none"
+              continue;
             }
             driverInfo._compression = IPPCompression.COMPRESS_UNKNOWN;
             break;
           case "file-type":
-            string a2;
-            if ((a2 = text3) != null)
+            if (value == "printer-driver")
             {
-              if (a2 == "printer-driver")
-              {
-                driverInfo._installType = IPPInstallType.INSTALL_TYPE_PRINTER_DRIVER;//file-type : "printer-driver"
-                continue;
-              }
-              if (a2 == "driver-profile")
-              {
-                driverInfo._installType = IPPInstallType.INSTALL_TYPE_DRIVER_PROFILE;//file-type : "driver-profile"
-                continue;
-              }
+              driverInfo._installType = IPPInstallType.INSTALL_TYPE_PRINTER_DRIVER;//file-type : "printer-driver"
+              continue;
+            }
+            if (value == "driver-profile")
+            {
+              driverInfo._installType = IPPInstallType.INSTALL_TYPE_DRIVER_PROFILE;//file-type : "driver-profile"
+              continue;
             }
             driverInfo._installType = IPPInstallType.INSTALL_TYPE_NONE;
             break;
           case "profile-name":
-            driverInfo._profileName = text3;
+            driverInfo._profileName = value;
             break;
           case "profile-time":
-            driverInfo._profileTimestamp = text3;
+            driverInfo._profileTimestamp = value;
             break;
           }
         }
@@ -312,14 +299,14 @@ namespace iPrint.Net.Ipp
       {
         foreach (Attribute attribute in attributeSet.attributes)
         {
-          string name;
-          if ((name = attribute.name) != null)
+          string name = attribute.name;
+          if (name != null)
           {
-            if (!(name == "job-uri"))
+            if (name != "job-uri")
             {
-              if (!(name == "job-id"))
+              if (name != "job-id")
               {
-                if (!(name == "job-state"))
+                if (name != "job-state")
                 {
                   if (name == "job-state-reasons")
                   {
@@ -348,7 +335,7 @@ namespace iPrint.Net.Ipp
 
     public static IPPResponse ParseResponse(HttpWebResponse httpWebResponse)
     {
-      IPPResponse result = IPPResponse.Desserialize(httpWebResponse);
+      IPPResponse result = IPPResponse.Deserialize(httpWebResponse);
       return result;
     }
 
