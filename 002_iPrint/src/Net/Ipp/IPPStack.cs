@@ -30,8 +30,8 @@ namespace iPrint.Net.Ipp
                 return(iReturnStatus.ErrorStatus());
             }
             
-            String printerName = String.Format("ipp://{0}/ipp/IppSrvr", hostAddressOrName);
-            IppUri printerUri = new IppUri(printerName);
+            String uriString = String.Format(iPrintDefs.sIPPUriPrinterList, hostAddressOrName);
+            IppUri printerUri = new IppUri(uriString);
 
 
             //Create parameters
@@ -48,14 +48,14 @@ namespace iPrint.Net.Ipp
 
             HttpSecurity secSettings = null;
             //Create the request
-            IPPRequest PrintReq = IPPRequest.Create(_context, printerUri, ref secSettings, IPPVersion.VERSION_1_0, IPPOperation.OPERATION_NOVELL_LIST_PRINTERS, parameters);
+            IPPRequest ippRequest = IPPRequest.Create(_context, printerUri, ref secSettings, IPPVersion.VERSION_1_0, IPPOperation.OPERATION_NOVELL_LIST_PRINTERS, parameters);
 
-            returnStatus = await PrintReq.SendRequest();
+            returnStatus = await ippRequest.SendRequest();
 
             //if operation is successfull then fill printer list
             if (returnStatus.Result == iResult.N_SUCCESS)
             {
-                IPPResponse ippList = PrintReq.GetResponse();
+                IPPResponse ippList = ippRequest.GetResponse();
 
                 foreach (AttributeSet attrSet in ippList.AttributeGroup)
                 {
@@ -92,7 +92,7 @@ namespace iPrint.Net.Ipp
             }
 
             //If status cache is still valid then use it
-            if((printer.netInfo._lastStatusCheckTime != 0) && ((DateTime.FromFileTime((long)(printer.netInfo._lastStatusCheckTime)).AddSeconds(30) >= DateTime.Now)))
+            if((printer.netInfo._lastStatusCheckTime != 0) && ((DateTime.FromFileTime(printer.netInfo._lastStatusCheckTime).AddSeconds(30) >= DateTime.Now)))
             {
                 Logger.Debug("IPPGetPrinterStatus() : Using status from the cache.");
                 return (iReturnStatus.SuccessStatus());
@@ -133,16 +133,16 @@ namespace iPrint.Net.Ipp
                 };
 
             //Create the request
-            IPPRequest PrintReq = IPPRequest.Create(_context, printerUri, ref printer.security, IPPVersion.VERSION_1_0, IPPOperation.OPERATION_GET_PRT_ATTRS, parameters);
+            IPPRequest ippRequest = IPPRequest.Create(_context, printerUri, ref printer.security, IPPVersion.VERSION_1_0, IPPOperation.OPERATION_GET_PRT_ATTRS, parameters);
 
-            returnStatus = await PrintReq.SendRequest();
+            returnStatus = await ippRequest.SendRequest();
 
             if (returnStatus.Result == iResult.N_SUCCESS)
             {
                 Logger.Debug("IPPGetPrinterStatus() : Found Printer Status.");
 
                 //Populate printer
-                IPPResponse PrtInfoResponse = PrintReq.GetResponse();
+                IPPResponse PrtInfoResponse = ippRequest.GetResponse();
                 if(PrtInfoResponse.IppPopulatePrinter(printer) == iResult.N_FAILURE)
                 {
                     Logger.Error("IPPGetPrinterStatus() : Failed to populate printer details.");
@@ -204,14 +204,14 @@ namespace iPrint.Net.Ipp
             
 
             //Create the request
-            IPPRequest PrintReq = IPPRequest.Create(_context, printerUri, ref printer.security, IPPVersion.VERSION_1_0, IPPOperation.OPERATION_GET_PRT_ATTRS, parameters);
+            IPPRequest ippRequest = IPPRequest.Create(_context, printerUri, ref printer.security, IPPVersion.VERSION_1_0, IPPOperation.OPERATION_GET_PRT_ATTRS, parameters);
 
-            returnStatus = await PrintReq.SendRequest();
+            returnStatus = await ippRequest.SendRequest();
 
             if (returnStatus.Result == iResult.N_SUCCESS)
             {
                 //Populate printer
-                IPPResponse PrtInfoResponse = PrintReq.GetResponse();
+                IPPResponse PrtInfoResponse = ippRequest.GetResponse();
                 if (PrtInfoResponse.IppPopulatePrinter(printer) == iResult.N_FAILURE)
                 {
                     returnStatus.SetStatus(iStatus.IPPAttributeError);
@@ -284,13 +284,13 @@ namespace iPrint.Net.Ipp
             parameters.Add(new IPPParameter(DelimiterTag.NO_VALUE_TAG));
 
             //Create the request
-            IPPRequest PrintReq = IPPRequest.Create(_context, printerUri, ref printer.security, IPPVersion.VERSION_1_0, IPPOperation.OPERATION_PRINTJOB, parameters);
+            IPPRequest ippRequest = IPPRequest.Create(_context, printerUri, ref printer.security, IPPVersion.VERSION_1_0, IPPOperation.OPERATION_PRINTJOB, parameters);
 
-            returnStatus = await PrintReq.SendRequest(printJobFile);
+            returnStatus = await ippRequest.SendRequest(printJobFile);
 
             if (returnStatus.Result == iResult.N_SUCCESS)
             {
-                IPPResponse IPPJobResponse = PrintReq.GetResponse();
+                IPPResponse IPPJobResponse = ippRequest.GetResponse();
                 if(IPPJobResponse.IppPopulatePrintJob(printJob) == iResult.N_FAILURE)
                 {
                     returnStatus.SetStatus(iStatus.IPPAttributeError);
@@ -325,14 +325,14 @@ namespace iPrint.Net.Ipp
                 };
 
             //Create the request
-            IPPRequest PrintReq = IPPRequest.Create(_context, printerUri, ref printer.security, IPPVersion.VERSION_1_1, IPPOperation.OPERATION_GET_CLIENT_PRT_SUPPORT_FILES, parameters);
+            IPPRequest ippRequest = IPPRequest.Create(_context, printerUri, ref printer.security, IPPVersion.VERSION_1_1, IPPOperation.OPERATION_GET_CLIENT_PRT_SUPPORT_FILES, parameters);
 
-            returnStatus = await PrintReq.SendRequest();
+            returnStatus = await ippRequest.SendRequest();
 
             if (returnStatus.Result == iResult.N_SUCCESS)
             {
                 //Populate printer
-                IPPResponse PrtInfoResponse = PrintReq.GetResponse();
+                IPPResponse PrtInfoResponse = ippRequest.GetResponse();
                 if (PrtInfoResponse.IppPopulatePrinter(printer) == iResult.N_FAILURE)
                 {
                     returnStatus.SetStatus(iStatus.IPPAttributeError);
