@@ -79,7 +79,7 @@ namespace iPrint.Net.Http
 
             httpWebRequest.ContentType = GetContentType();
 
-            httpWebRequest.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(IgnoreCertificateCallback);
+            httpWebRequest.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(ValidateServerCertificate);
 
             // Set this to null
             httpWebResponse = null;
@@ -120,8 +120,6 @@ namespace iPrint.Net.Http
 
         protected async Task<iResult> DoHttpGet()
         {
-            HttpWebResponse resp;
-
             while (true)
             {
                 /* Get Credentials */
@@ -144,8 +142,7 @@ namespace iPrint.Net.Http
 
                 try
                 {
-                    resp = await httpWebRequest.GetResponseNoExceptionAsync();
-                    httpWebResponse = resp;
+                    httpWebResponse = await httpWebRequest.GetResponseNoExceptionAsync();
                     if (HTTPReadResponseHeader() == HttpStatusCode.OK)
                     {
                         LastStatus.SetStatus(iStatus.Success);
@@ -197,8 +194,6 @@ namespace iPrint.Net.Http
 
         protected async Task<iResult> DoHttpPost(byte[] ippHeaderBuffer, string fileAttachmentPath = null)
         {
-            HttpWebResponse resp;
-
             while (true)
             {
                 //Get Credentials first
@@ -290,8 +285,7 @@ namespace iPrint.Net.Http
                         }
                     }
 
-                    resp = await httpWebRequest.GetResponseNoExceptionAsync();
-                    httpWebResponse = resp;
+                    httpWebResponse = await httpWebRequest.GetResponseNoExceptionAsync();
                     if (HTTPReadResponseHeader() == HttpStatusCode.OK)
                     {
                         LastStatus.SetStatus(iStatus.Success);
@@ -348,12 +342,12 @@ namespace iPrint.Net.Http
                 String challenge = httpWebResponse.Headers["WWW-AUTHENTICATE"];
                 if (!String.IsNullOrEmpty(challenge))
                 {
-                    String tmpStr = challenge.ToUpper();
-                    if (tmpStr.Contains("BASIC"))
+                    String upperChallenge = challenge.ToUpper();
+                    if (upperChallenge.Contains("BASIC"))
                     {
                         security.AuthChallengeType = iPrint.Net.Security.HTTPAuthChallengeEnum.AUTH_CHALLENGE_BASIC;
                     }
-                    else if (tmpStr.Contains("DIGEST"))
+                    else if (upperChallenge.Contains("DIGEST"))
                     {
                         security.AuthChallengeType = iPrint.Net.Security.HTTPAuthChallengeEnum.AUTH_CHALLENGE_DIGEST;
                     }
@@ -362,11 +356,10 @@ namespace iPrint.Net.Http
                         security.AuthChallengeType = iPrint.Net.Security.HTTPAuthChallengeEnum.AUTH_CHALLENGE_NONE;
                     }
 
-                    if (tmpStr.Contains("REALM"))
+                    if (upperChallenge.Contains("REALM"))
                     {
-                        String[] t1 = challenge.Substring(tmpStr.IndexOf("REALM")).Split('=', ',');
-                        String realm = t1[1].Trim(new Char[] { '"' });
-                        security.Realm = realm;
+                        String[] realmParts = challenge.Substring(upperChallenge.IndexOf("REALM")).Split('=', ',');
+                        security.Realm = realmParts[1].Trim(new Char[] { '"' });
                     }
                 }
 
@@ -445,7 +438,7 @@ namespace iPrint.Net.Http
             return status;
         }
 
-        private bool IgnoreCertificateCallback(Object obj, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors)
+        private bool ValidateServerCertificate(Object obj, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors)
         {
             return errors == SslPolicyErrors.None;
         }
