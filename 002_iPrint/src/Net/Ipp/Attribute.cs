@@ -41,21 +41,7 @@ namespace iPrint.Net.Ipp
         nameLength = (short)Encoding.UTF8.GetBytes(param.name).Length;
         name = param.name;
       }
-      byte[] arr;
-      if (param.valueTag == ValueTag.INTEGER_INTEGER)
-      {
-        arr = param.value;
-      }
-      if (param.valueTag == ValueTag.INTEGER_BOOLEAN)
-      {
-        arr = param.value;
-      }
-      else
-      {
-        arr = param.value;
-      }
-
-      Values.Add(new IPPValue(arr));
+      Values.Add(new IPPValue(param.value));
     }
 
     internal void AddValue(IPPValue value)

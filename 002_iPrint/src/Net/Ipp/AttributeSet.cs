@@ -20,9 +20,9 @@ namespace iPrint.Net.Ipp
     internal void WriteBytes(BinaryWriter writer)
     {
       writer.Write((byte)delimiterTag);
-      foreach (Attribute attribut in attributes)
+      foreach (Attribute attribute in attributes)
       {
-        attribut.WriteBytes(writer);
+        attribute.WriteBytes(writer);
       }
     }
   }
