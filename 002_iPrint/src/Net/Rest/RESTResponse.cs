@@ -72,10 +72,8 @@ namespace iPrint.Net.Rest
                 RESTPrinterV2Dto[] RESTPrinterObjs = responseObject as RESTPrinterV2Dto[];
                 if (RESTPrinterObjs != null && RESTPrinterObjs.Count() > 0)
                 {
-                    RESTPrinterV2Dto RESTPrinterObj;
-                    foreach (RESTPrinterV2Dto item in RESTPrinterObjs)
+                    foreach (RESTPrinterV2Dto RESTPrinterObj in RESTPrinterObjs)
                     {
-                        RESTPrinterObj = item as RESTPrinterV2Dto;
                         string printerUri = RESTPrinterObj.printerUri;
                         Print.Ipp.IPPPrinter printerObj = new Print.Ipp.IPPPrinter(printerUri, RESTPrinterObj.printerName);
 

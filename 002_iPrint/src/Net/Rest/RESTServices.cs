@@ -100,8 +100,7 @@ namespace iPrint.Net.Rest
             string uriString = System.String.Format(iPrintDefs.sRESTUriLogin, hostAddressOrName);
             IppUri uri = new IppUri(uriString);
 
-            HttpSecurity security = null;
-            security = new HttpSecurity();
+            HttpSecurity security = new HttpSecurity();
 
             // Check for HTTPS security 
             if (uri.Secure)
