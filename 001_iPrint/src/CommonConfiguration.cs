@@ -15,12 +15,12 @@ namespace iPrint
             get
             {
                 // Recomputed on every read; the field only keeps the latest result.
-                _logedInUserName = GetCurrentUser();
-                return _logedInUserName;
+                _loggedInUserName = GetCurrentUser();
+                return _loggedInUserName;
             }
         }
 
-        private string _logedInUserName;
+        private string _loggedInUserName;
 
         public string IPPDirectory
         {
@@ -33,7 +33,7 @@ namespace iPrint
         }
 
         /// <summary>
-        /// Driver Extraction Temo dir Path
+        /// Driver Extraction Temp dir Path
         /// </summary>
         public string DriverTempDir
         {

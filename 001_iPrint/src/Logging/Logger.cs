@@ -48,17 +48,17 @@ namespace iPrint.Logging
             GlobalContext.Properties["systemdrive"] = Path.GetPathRoot(System.Environment.SystemDirectory + Path.DirectorySeparatorChar);
             GlobalContext.Properties["username"] = config.LoggedInUserName;
 
-            String Applog4netDir = AppDomain.CurrentDomain.BaseDirectory + "\\" + LoggerName + ".log4net";
+            String Applog4netFile = AppDomain.CurrentDomain.BaseDirectory + "\\" + LoggerName + ".log4net";
 
             // With LoggerName "Spooler" this looks for Spooler.log4net, then iPrintLogger.log4net;
             // if neither exists nothing is configured after the reset, so messages reach no
             // appender.
-            if (File.Exists(Applog4netDir) == false)
+            if (File.Exists(Applog4netFile) == false)
             {
-                Applog4netDir = AppDomain.CurrentDomain.BaseDirectory + "\\" + Logger.DefaultLoggerName + ".log4net";
+                Applog4netFile = AppDomain.CurrentDomain.BaseDirectory + "\\" + Logger.DefaultLoggerName + ".log4net";
             }
 
-            FileInfo fileInfo = new FileInfo(Applog4netDir);
+            FileInfo fileInfo = new FileInfo(Applog4netFile);
 
             if (fileInfo.Exists == true)
             {

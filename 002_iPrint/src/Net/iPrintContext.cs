@@ -187,7 +187,7 @@ namespace iPrint.Net
 
         #endregion
 
-        #region iNner clAsS
+        #region Inner Class
 
         /// <summary>
         /// The server is set only in the constructor, while the outer UserName setter writes the

@@ -10,15 +10,15 @@ namespace WinClientLogin.Common
 {
     public class CommonConfiguration
     {
-        private string _logedInUserName;
+        private string _loggedInUserName;
 
         public string LoggedInUserName
         {
             get
             {
                 // Read fresh on every access, so the field only ever holds the most recent lookup.
-                _logedInUserName = GetCurrentUser();
-                return _logedInUserName;
+                _loggedInUserName = GetCurrentUser();
+                return _loggedInUserName;
             }
         }
 

@@ -88,7 +88,7 @@ namespace iPrint.Net.Security
             }
         }
 
-        private iResult GetCredentialFromUI(ref Credential tmpCredendial)
+        private iResult GetCredentialFromUI(ref Credential tmpCredential)
         {
             if (Status == iStatus.AuthenticationFailed && IsCredentialExists(CredentialSource.UIPrompt))
             {
@@ -100,7 +100,7 @@ namespace iPrint.Net.Security
                 }
             }
 
-            tmpCredendial.Source = CredentialSource.UIPrompt;
+            tmpCredential.Source = CredentialSource.UIPrompt;
             return iResult.N_SUCCESS;
         }
 
